@@ -1,0 +1,16 @@
+// Small working replacement for Netcode's Facepunch transport: a client reaches hosts through their Steam lobbies.
+using Steamworks;
+using UnityEngine;
+
+namespace Netcode.Transports.Facepunch;
+
+public class FacepunchTransport : MonoBehaviour
+{
+    public ulong targetSteamId;
+
+    private void Awake() => SteamClient.Init(480);
+    private void OnDestroy() => SteamClient.Shutdown();
+
+    internal bool Connects() => SteamMatchmaking.Lobbies.Exists(lobby => lobby.Owner != SteamClient.SteamId
+        && (lobby.Id == targetSteamId || lobby.Owner == targetSteamId) && lobby.Members.Exists(m => m.Id == lobby.Owner));
+}

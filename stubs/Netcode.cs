@@ -1,0 +1,103 @@
+// Small working replacement for Unity Netcode for GameObjects, with this process as the local peer.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Netcode.Transports.Facepunch;
+using UnityEngine;
+
+namespace Unity.Netcode;
+
+public enum NetworkVariableReadPermission { Everyone }
+public enum NetworkVariableWritePermission { Server }
+
+public class NetworkManager : MonoBehaviour
+{
+    public static NetworkManager Singleton { get; private set; }
+    [SerializeField] private Action<GameObject> playerPrefab;
+    private readonly List<GameObject> spawned = new List<GameObject>();
+    public bool IsServer, IsClient;
+    public bool IsHost => IsServer && IsClient;
+    public ulong LocalClientId;
+    public Action OnServerStarted;
+    public Action<ulong> OnClientConnectedCallback, OnClientDisconnectCallback;
+
+    private void Awake() => Singleton = this;
+
+    public bool StartHost() => Run(true, true);
+    public bool StartClient() => Run(false, true);
+
+    private bool Run(bool server, bool client)
+    {
+        if (IsServer || IsClient)
+            return false;
+        (IsServer, IsClient) = (server, client);
+        if (server)
+            OnServerStarted?.Invoke();
+        if (server && client)
+            Spawn(0);
+        else if (client && GetComponent<FacepunchTransport>().Connects())
+        {
+            LocalClientId = 1;
+            Spawn(0);
+            Spawn(1);
+            OnClientConnectedCallback?.Invoke(1);
+        }
+        else if (client)
+        {
+            OnClientDisconnectCallback?.Invoke(0);
+            Shutdown();
+        }
+        return true;
+    }
+
+    public void Shutdown()
+    {
+        spawned.ForEach(Destroy);
+        spawned.Clear();
+        IsServer = IsClient = false;
+        LocalClientId = 0;
+    }
+
+    private void Spawn(ulong ownerClientId)
+    {
+        var player = new GameObject();
+        playerPrefab(player);
+        spawned.Add(player);
+        foreach (var behaviour in player.components.OfType<NetworkBehaviour>().ToList())
+        {
+            behaviour.OwnerClientId = ownerClientId;
+            behaviour.OnNetworkSpawn();
+        }
+    }
+}
+
+public class NetworkBehaviour : MonoBehaviour
+{
+    public ulong OwnerClientId { get; internal set; }
+    public bool IsOwner => OwnerClientId == NetworkManager.Singleton.LocalClientId;
+    public virtual void OnNetworkSpawn() { }
+}
+
+public class NetworkVariable<T>
+{
+    private T value;
+    private readonly NetworkVariableWritePermission writePermission;
+    public Action<T, T> OnValueChanged;
+
+    public NetworkVariable(T value, NetworkVariableReadPermission read, NetworkVariableWritePermission write) =>
+        (this.value, writePermission) = (value, write);
+
+    public T Value
+    {
+        get => value;
+        set
+        {
+            if (writePermission == NetworkVariableWritePermission.Server && !NetworkManager.Singleton.IsServer)
+                throw new InvalidOperationException("Client is not allowed to write to this NetworkVariable");
+            var previous = this.value;
+            this.value = value;
+            if (!Equals(previous, value))
+                OnValueChanged?.Invoke(previous, value);
+        }
+    }
+}

@@ -1,0 +1,140 @@
+// Plain stand-in for the Unity engine: a scene of GameObjects whose scripts get Unity's messages; the start runs the frames.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine;
+
+public class SerializeField : Attribute { }
+
+public class Object
+{
+    internal const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    private bool destroyed;
+
+    public static implicit operator bool(Object o) => o != null && !o.destroyed;
+
+    public static void Destroy(Object o)
+    {
+        if (o is Component c && c.gameObject.components.Remove(c))
+        {
+            Send(c, "OnDisable");
+            Send(c, "OnDestroy");
+        }
+        (o as GameObject)?.components.ToList().ForEach(Destroy);
+        o.destroyed = true;
+        Application.scene.Remove(o as GameObject);
+    }
+
+    public static void DontDestroyOnLoad(Object o) { }
+
+    public static T FindObjectOfType<T>() => Application.Components.OfType<T>().FirstOrDefault();
+
+    internal static void Send(Object o, string message)
+    {
+        try { o.GetType().GetMethod(message, All)?.Invoke(o, null); }
+        catch (TargetInvocationException e) { Debug.LogError(e.InnerException.Message); }
+    }
+}
+
+public class GameObject : Object
+{
+    internal readonly List<Component> components = new List<Component>();
+    public Transform transform = new Transform();
+
+    public GameObject() => Application.scene.Add(this);
+
+    public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+
+    // fields: what a scene file holds for the component's serialized fields
+    public T AddComponent<T>(params (string, object)[] fields) where T : Component, new()
+    {
+        var component = new T { gameObject = this };
+        foreach (var (name, value) in fields)
+            typeof(T).GetField(name, All).SetValue(component, value);
+        components.Add(component);
+        Send(component, "Awake");
+        if (component)
+            Send(component, "OnEnable");
+        return component;
+    }
+}
+
+public class Component : Object
+{
+    public GameObject gameObject { get; internal set; }
+    public Transform transform => gameObject.transform;
+    public T GetComponent<T>() => gameObject.GetComponent<T>();
+}
+
+public class MonoBehaviour : Component { internal bool started; }
+
+public class Transform { public Vector3 position; }
+
+public class CanvasGroup : Component
+{
+    public float alpha = 1;
+    public bool blocksRaycasts = true, interactable = true;
+}
+
+public static class Application
+{
+    internal static readonly List<GameObject> scene = new List<GameObject>();
+    internal static Component[] Components => scene.SelectMany(g => g.components).ToArray();
+
+    public static void Frame()
+    {
+        (Input.down, Input.pressed) = (Input.pressed, new HashSet<KeyCode>());
+        foreach (var script in Components.OfType<MonoBehaviour>())
+        {
+            if (script && !script.started)
+                Object.Send(script, "Start");
+            script.started = true;
+            if (script)
+                Object.Send(script, "Update");
+        }
+    }
+
+    public static void Quit()
+    {
+        foreach (var script in Components)
+            Object.Send(script, "OnApplicationQuit");
+        scene.ToList().ForEach(Object.Destroy);
+    }
+}
+
+public enum KeyCode { R, T }
+
+public static class Input
+{
+    public static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = pressed;
+    public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+}
+
+public static class Time { public const float deltaTime = 0.02f; }
+
+public static class Random
+{
+    private static readonly System.Random random = new System.Random(0);
+    public static int Range(int min, int max) => random.Next(min, max);
+}
+
+public static class Debug
+{
+    public static void Log(object message, Object context = null) => Console.WriteLine(message);
+    public static void LogWarning(object message) => Log("Warning: " + message);
+    public static void LogError(object message, Object context = null) => Log("Error: " + message);
+}
+
+public struct Vector2 { public float x, y; }
+
+public struct Vector3
+{
+    public float x, y, z;
+    public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
+    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+    public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
+}
