@@ -39,6 +39,16 @@ public class JobTests
     }
 
     [Fact]
+    public void JoinFriendsGame()
+    {
+        Assert.Contains("Client 1 Connected", Run(false, null, "invite Ann", "accept"));
+        Assert.EndsWith($"client | Members: Ann {Me} | alpha 0 | player (0.06, 0.00, 0.00) | name \n", Run(false, null, "invite Ann", "join", "move 1 0", "frame"));
+        var output = Run(false, null, "invite Ann", "leave Ann", "accept");
+        Assert.Contains("Client 0 Disconnected", output);
+        Assert.EndsWith("off | Members: | alpha 1 | player none | name \n", output);
+    }
+
+    [Fact]
     public void DisconnectAndQuitLeaveTheLobby()
     {
         Assert.EndsWith($"off | Members: {Me} | alpha 1 | player none | name \n", Run(false, null, "host", "disconnect"));

@@ -88,6 +88,7 @@ public class GameNetworkManager : MonoBehaviour
         NetworkManager.Singleton.OnClientConnectedCallback += OnClientConnected;
         NetworkManager.Singleton.OnClientDisconnectCallback += OnClientDisconnected;
 
+        transport.targetSteamId = lobbyId;
         if (!NetworkManager.Singleton.StartClient())
         {
             Debug.LogError($"[Unity.Net] Failed to start Client",this);
@@ -95,7 +96,6 @@ public class GameNetworkManager : MonoBehaviour
         }
         else
         {
-            transport.targetSteamId = lobbyId;
             Debug.Log($"Join Steam Lobby: {lobbyId}\n" +
                       $" as Steam User: {SteamClient.Name}", this);
         }
