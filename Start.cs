@@ -80,7 +80,7 @@ public static class Start
             var net = NetworkManager.Singleton;
             System.Console.WriteLine($"{(net.IsHost ? "host" : net.IsServer ? "server" : net.IsClient ? "client" : "off")} | "
                 + $"{members.text.Replace('\n', ' ')} | alpha {buttons.alpha} | player "
-                + $"{Object.FindObjectOfType<PlayerNetwork>()?.transform.position.ToString() ?? "none"} | name {name.text}");
+                + $"{Object.FindObjectOfType<PlayerNetwork>()?.transform.position.ToString("F2") ?? "none"} | name {name.text}");
         }
         Application.Quit();
     }

@@ -1,4 +1,5 @@
 // Plain stand-in for the Unity engine: a scene of GameObjects whose scripts get Unity's messages; the start runs the frames.
+global using Vector3 = System.Numerics.Vector3;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,11 +48,10 @@ public class GameObject : Object
 
     public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-    // fields: what a scene file holds for the component's serialized fields
-    public T AddComponent<T>(params (string, object)[] fields) where T : Component, new()
+    public T AddComponent<T>(params (string, object)[] serializedFields) where T : Component, new()
     {
         var component = new T { gameObject = this };
-        foreach (var (name, value) in fields)
+        foreach (var (name, value) in serializedFields)
             typeof(T).GetField(name, All).SetValue(component, value);
         components.Add(component);
         Send(component, "Awake");
@@ -127,14 +127,8 @@ public static class Debug
     public static void LogError(object message, Object context = null) => Log("Error: " + message);
 }
 
-public struct Vector2 { public float x, y; }
-
-public struct Vector3
+public struct Vector2
 {
-    public float x, y, z;
-    public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
+    public float x, y;
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-    public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }

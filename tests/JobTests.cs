@@ -13,7 +13,7 @@ public class JobTests
     private static readonly string Me = SteamClient.Name;
     private static Lobby lobby;
 
-    // Plays the lines through the start and returns what it printed; check (else: keep the first lobby) runs before it quits.
+    // Plays the lines through the start and returns what it printed; check runs before it quits.
     private static string Run(bool steam, Action check, params string[] lines)
     {
         IEnumerable<string> Play()
@@ -33,7 +33,7 @@ public class JobTests
     {
         var output = Run(false, null, "host", "host");
         Assert.True(lobby.MaxMembers == 4 && lobby.Settings["friends-only"] && lobby.Settings["joinable"]);
-        Assert.Contains($"Started\n[Steam] Lobby Created!\n[Unity.Net] Started Host! \nSteam Client: {Me}\n in Steam Lobby: {lobby.Id}\nhost | Members: {Me} | alpha 0 | player (0", output);
+        Assert.Contains($"Started\n[Steam] Lobby Created!\n[Unity.Net] Started Host! \nSteam Client: {Me}\n in Steam Lobby: {lobby.Id}\nhost | Members: {Me} | alpha 0 | player <0", output);
         Assert.Contains("Failed to start Host!", output);
         Assert.Contains("Invalid Client!", Run(false, () => { SteamClient.Shutdown(); GameNetworkManager.Singleton.StartHost(); }));
     }
@@ -42,7 +42,7 @@ public class JobTests
     public void JoinFriendsGame()
     {
         Assert.Contains("Client 1 Connected", Run(false, null, "invite Ann", "accept"));
-        Assert.EndsWith($"client | Members: Ann {Me} | alpha 0 | player (0.06, 0.00, 0.00) | name \n", Run(false, null, "invite Ann", "join", "move 1 0", "frame"));
+        Assert.EndsWith($"client | Members: Ann {Me} | alpha 0 | player <0.06, 0.00, 0.00> | name \n", Run(false, null, "invite Ann", "join", "move 1 0", "frame"));
         var output = Run(false, null, "invite Ann", "leave Ann", "accept");
         Assert.Contains("Client 0 Disconnected", output);
         Assert.EndsWith("off | Members: | alpha 1 | player none | name \n", output);
@@ -68,7 +68,7 @@ public class JobTests
     [Fact]
     public void SteamJoinOnRequest()
     {
-        Assert.Contains($"client | Members: Ann {Me} | alpha 0 | player (0", Run(true, null, "invite Ann", "accept"));
+        Assert.Contains($"client | Members: Ann {Me} | alpha 0 | player <0", Run(true, null, "invite Ann", "accept"));
         Assert.Contains("Failed to join Friends Room\noff", Run(true, null, "invite Ann", "friend B", "friend C", "friend D", "accept"));
     }
 
@@ -87,7 +87,7 @@ public class JobTests
     public void PlayerOnHost()
     {
         var output = Run(false, null, "host", "move 1 0", "frame 10", "key T", "frame");
-        Assert.Contains("player (0.60, 0.00, 0.00)", output);
+        Assert.Contains("player <0.60, 0.00, 0.00>", output);
         Assert.Matches(@"\n0; randomNumber:\d\d?\n", output);
     }
 
