@@ -8,7 +8,7 @@ using UnityEngine;
 namespace Unity.Netcode;
 
 public enum NetworkVariableReadPermission { Everyone }
-public enum NetworkVariableWritePermission { Server }
+public enum NetworkVariableWritePermission { Server, Owner }
 
 public class NetworkManager : MonoBehaviour
 {
@@ -66,6 +66,9 @@ public class NetworkManager : MonoBehaviour
         foreach (var behaviour in player.components.OfType<NetworkBehaviour>().ToList())
         {
             behaviour.OwnerClientId = ownerClientId;
+            foreach (var field in behaviour.GetType().GetFields(All))
+                if (field.GetValue(behaviour) is NetworkVariableBase variable)
+                    variable.behaviour = behaviour;
             behaviour.OnNetworkSpawn();
         }
     }
@@ -78,7 +81,12 @@ public class NetworkBehaviour : MonoBehaviour
     public virtual void OnNetworkSpawn() { }
 }
 
-public class NetworkVariable<T>
+public class NetworkVariableBase
+{
+    internal NetworkBehaviour behaviour;
+}
+
+public class NetworkVariable<T> : NetworkVariableBase
 {
     private T value;
     private readonly NetworkVariableWritePermission writePermission;
@@ -92,7 +100,7 @@ public class NetworkVariable<T>
         get => value;
         set
         {
-            if (writePermission == NetworkVariableWritePermission.Server && !NetworkManager.Singleton.IsServer)
+            if (writePermission == NetworkVariableWritePermission.Server ? !NetworkManager.Singleton.IsServer : behaviour?.IsOwner == false)
                 throw new InvalidOperationException("Client is not allowed to write to this NetworkVariable");
             var previous = this.value;
             this.value = value;

@@ -84,11 +84,12 @@ public class JobTests
     public void RelayStatus() => Assert.Contains("Warning: Relay Status: Current", Run(true, null, "key R", "frame"));
 
     [Fact]
-    public void PlayerOnHost()
+    public void PlayerOnHostAndClient()
     {
         var output = Run(false, null, "host", "move 1 0", "frame 10", "key T", "frame");
         Assert.Contains("player <0.60, 0.00, 0.00>", output);
         Assert.Matches(@"\n0; randomNumber:\d\d?\n", output);
+        Assert.Matches(@"\n1; randomNumber:\d\d?\n", Run(true, null, "invite Ann", "accept", "key T", "frame"));
     }
 
     [Fact]

@@ -5,7 +5,7 @@ using UnityEngine.InputSystem;
 public class PlayerNetwork : NetworkBehaviour
 {
     private NetworkVariable<int> randomNumber = new NetworkVariable<int>(1, NetworkVariableReadPermission.Everyone,
-        NetworkVariableWritePermission.Server);
+        NetworkVariableWritePermission.Owner);
     [SerializeField] private float moveSpeed = 3.0f;
     
     private Vector3 _moveDir = new Vector3(0, 0, 0);
