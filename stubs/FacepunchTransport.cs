@@ -11,6 +11,6 @@ public class FacepunchTransport : MonoBehaviour
     private void Awake() => SteamClient.Init(480);
     private void OnDestroy() => SteamClient.Shutdown();
 
-    internal bool Connects() => SteamMatchmaking.Lobbies.Exists(lobby => lobby.Owner != SteamClient.SteamId
-        && (lobby.Id == targetSteamId || lobby.Owner == targetSteamId) && lobby.Members.Exists(m => m.Id == lobby.Owner));
+    internal bool Connects() => SteamMatchmaking.Lobbies.Exists(lobby =>
+        (lobby.Id == targetSteamId || lobby.Owner == targetSteamId) && lobby.Members.Exists(m => m.Id == lobby.Owner));
 }

@@ -104,8 +104,7 @@ public class NetworkVariable<T> : NetworkVariableBase
                 throw new InvalidOperationException("Client is not allowed to write to this NetworkVariable");
             var previous = this.value;
             this.value = value;
-            if (!Equals(previous, value))
-                OnValueChanged?.Invoke(previous, value);
+            OnValueChanged?.Invoke(previous, value);
         }
     }
 }

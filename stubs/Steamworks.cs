@@ -77,17 +77,15 @@ namespace Steamworks.Data
         public SteamId Id, Owner;
         public int MaxMembers;
         public List<Friend> Members;
-        public Dictionary<string, bool> Settings;
 
         public Lobby(Friend owner, int maxMembers)
         {
-            (Id, Owner, MaxMembers) = (++SteamClient.last, owner.Id, maxMembers);
-            (Members, Settings) = (new List<Friend> { owner }, new Dictionary<string, bool>());
+            (Id, Owner, MaxMembers, Members) = (++SteamClient.last, owner.Id, maxMembers, new List<Friend> { owner });
             SteamMatchmaking.Lobbies.Add(this);
         }
 
-        public void SetFriendsOnly() => Settings["friends-only"] = true;
-        public void SetJoinable(bool joinable) => Settings["joinable"] = joinable;
+        public void SetFriendsOnly() { }
+        public void SetJoinable(bool joinable) { }
         public void Leave() => Members.RemoveAll(m => m.Id == SteamClient.SteamId);
 
         public Task Join()

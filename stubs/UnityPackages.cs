@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity packages that the scripts use beside the engine: UI, TextMeshPro and the Input System.
+// Plain stand-in for Unity's UI, TextMeshPro and Input System packages.
 namespace UnityEngine.UI
 {
     public class Button : Component { }

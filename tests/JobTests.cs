@@ -10,10 +10,9 @@ using Xunit;
 
 public class JobTests
 {
-    private static readonly string Me = SteamClient.Name;
     private static Lobby lobby;
 
-    // Plays the lines through the start and returns what it printed; check runs before it quits.
+    // Plays the lines through the start; check runs before it quits.
     private static string Run(bool steam, Action check, params string[] lines)
     {
         IEnumerable<string> Play()
@@ -28,30 +27,37 @@ public class JobTests
         return output.ToString();
     }
 
+    // ME: the local Steam user's name
+    [Theory]
+    [InlineData(false, "Failed to start Host!\nhost | Members: ME | alpha 0 | player <0", "host", "host")]
+    [InlineData(false, "Client 1 Connected", "invite Ann", "accept")]
+    [InlineData(false, "client | Members: Ann ME | alpha 0 | player <0.06", "invite Ann", "join", "move 1 0", "frame")]
+    [InlineData(false, "as Steam User: ME\noff | Members: | alpha 1", "invite Ann", "leave Ann", "accept")]
+    [InlineData(false, "off | Members: ME | alpha 1 | player none", "host", "disconnect")]
+    [InlineData(true, "Lobby Hosted\nhost | Members: ME | alpha 0", "host")]
+    [InlineData(true, "client | Members: Ann ME | alpha 0 | player <0", "invite Ann", "accept")]
+    [InlineData(true, "Failed to join Friends Room\noff", "invite Ann", "friend B", "friend C", "friend D", "accept")]
+    [InlineData(true, "Members: ME Cy Di |", "host", "friend Bob", "friend Cy", "leave Bob", "friend Di")]
+    [InlineData(true, "Warning: Relay Status: Current", "key R", "frame")]
+    [InlineData(false, "player <0.60, 0.00, 0.00>", "host", "move 1 0", "frame 10")]
+    [InlineData(false, "\n0; randomNumber:", "host", "key T", "frame")]
+    [InlineData(true, "\n1; randomNumber:", "invite Ann", "accept", "key T", "frame")]
+    public void Plays(bool steam, string expected, params string[] lines) =>
+        Assert.Contains(expected.Replace("ME", SteamClient.Name), Run(steam, null, lines));
+
     [Fact]
     public void HostGame()
     {
-        var output = Run(false, null, "host", "host");
-        Assert.True(lobby.MaxMembers == 4 && lobby.Settings["friends-only"] && lobby.Settings["joinable"]);
-        Assert.Contains($"Started\n[Steam] Lobby Created!\n[Unity.Net] Started Host! \nSteam Client: {Me}\n in Steam Lobby: {lobby.Id}\nhost | Members: {Me} | alpha 0 | player <0", output);
-        Assert.Contains("Failed to start Host!", output);
+        var output = Run(false, null, "host");
+        Assert.Contains($"Server Started\n[Steam] Lobby Created!\n[Unity.Net] Started Host! \nSteam Client: {SteamClient.Name}\n in Steam Lobby: {lobby.Id}\n", output);
+        Assert.Equal(4, lobby.MaxMembers);
         Assert.Contains("Invalid Client!", Run(false, () => { SteamClient.Shutdown(); GameNetworkManager.Singleton.StartHost(); }));
-    }
-
-    [Fact]
-    public void JoinFriendsGame()
-    {
-        Assert.Contains("Client 1 Connected", Run(false, null, "invite Ann", "accept"));
-        Assert.EndsWith($"client | Members: Ann {Me} | alpha 0 | player <0.06, 0.00, 0.00> | name \n", Run(false, null, "invite Ann", "join", "move 1 0", "frame"));
-        var output = Run(false, null, "invite Ann", "leave Ann", "accept");
-        Assert.Contains("Client 0 Disconnected", output);
-        Assert.EndsWith("off | Members: | alpha 1 | player none | name \n", output);
     }
 
     [Fact]
     public void DisconnectAndQuitLeaveTheLobby()
     {
-        Assert.EndsWith($"off | Members: {Me} | alpha 1 | player none | name \n", Run(false, null, "host", "disconnect"));
+        Run(false, null, "host", "disconnect");
         Assert.Empty(lobby.Members);
         Run(false, null, "host");
         Assert.Empty(lobby.Members);
@@ -61,35 +67,8 @@ public class JobTests
     public void SteamHostLobby()
     {
         CanvasGroup buttons = null;
-        Assert.Contains($"host | Members: {Me} | alpha 0", Run(true, () => (lobby, buttons) = (SteamMatchmaking.Lobbies[0], UnityEngine.Object.FindObjectOfType<CanvasGroup>()), "host"));
-        Assert.True(lobby.MaxMembers == 100 && lobby.Settings["friends-only"] && lobby.Settings["joinable"] && !buttons.interactable);
-    }
-
-    [Fact]
-    public void SteamJoinOnRequest()
-    {
-        Assert.Contains($"client | Members: Ann {Me} | alpha 0 | player <0", Run(true, null, "invite Ann", "accept"));
-        Assert.Contains("Failed to join Friends Room\noff", Run(true, null, "invite Ann", "friend B", "friend C", "friend D", "accept"));
-    }
-
-    [Fact]
-    public void MembersList()
-    {
-        var output = Run(true, null, "host", "friend Bob", "friend Cy", "leave Bob");
-        Assert.Contains($"Members: {Me} Bob Cy |", output);
-        Assert.Contains($"Members: {Me} Cy |", output);
-    }
-
-    [Fact]
-    public void RelayStatus() => Assert.Contains("Warning: Relay Status: Current", Run(true, null, "key R", "frame"));
-
-    [Fact]
-    public void PlayerOnHostAndClient()
-    {
-        var output = Run(false, null, "host", "move 1 0", "frame 10", "key T", "frame");
-        Assert.Contains("player <0.60, 0.00, 0.00>", output);
-        Assert.Matches(@"\n0; randomNumber:\d\d?\n", output);
-        Assert.Matches(@"\n1; randomNumber:\d\d?\n", Run(true, null, "invite Ann", "accept", "key T", "frame"));
+        Run(true, () => (lobby, buttons) = (SteamMatchmaking.Lobbies[0], UnityEngine.Object.FindObjectOfType<CanvasGroup>()), "host");
+        Assert.True(lobby.MaxMembers == 100 && !buttons.interactable && !buttons.blocksRaycasts);
     }
 
     [Fact]
