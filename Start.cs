@@ -32,8 +32,8 @@ public static class Start
             network.AddComponent<SteamManager>(("ButtonCanvasGroup", buttons), ("membersList", members));
         else
             network.AddComponent<GameNetworkManager>(("buttonCanvas", buttons), ("membersList", members));
-        ui.AddComponent<NetworkManagerUI>(("serverBtn", ui.AddComponent<Button>()), ("hostBtn", ui.AddComponent<Button>()),
-            ("clientBtn", ui.AddComponent<Button>()));
+        var click = new[] { "server", "host", "client" }.ToDictionary(role => role, role => ui.AddComponent<Button>());
+        ui.AddComponent<NetworkManagerUI>(click.Select(button => (button.Key + "Btn", (object)button.Value)).ToArray());
         ui.AddComponent<PlayerInfoDisplay>(("displayNameText", name),
             ("profileImage", new List<RawImage> { ui.AddComponent<RawImage>(), ui.AddComponent<RawImage>() }));
         ui.AddComponent<PlayerInputManager>();
@@ -50,6 +50,7 @@ public static class Start
                 case "host" when steam: Object.FindObjectOfType<SteamManager>().HostLobby(); break;
                 case "host": GameNetworkManager.Singleton.StartHost(); break;
                 case "disconnect": GameNetworkManager.Singleton.Disconnect(); break;
+                case "click": click[word[1]].onClick.Invoke(); break;
                 case "friend":
                     lobby.Add(friend = new Friend(++SteamClient.last, word[1]));
                     if (you.Members != null)

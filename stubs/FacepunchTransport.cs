@@ -1,4 +1,4 @@
-// Small working replacement for Netcode's Facepunch transport: a client reaches hosts through their Steam lobbies.
+// Small working replacement for Netcode's Facepunch transport, over the Steam stand-in.
 using Steamworks;
 using UnityEngine;
 

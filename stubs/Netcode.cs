@@ -25,6 +25,7 @@ public class NetworkManager : MonoBehaviour
 
     public bool StartHost() => Run(true, true);
     public bool StartClient() => Run(false, true);
+    public bool StartServer() => Run(true, false);
 
     private bool Run(bool server, bool client)
     {

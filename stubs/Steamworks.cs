@@ -1,4 +1,4 @@
-// Plain stand-in for the Steam service and Facepunch.Steamworks: lobbies in memory, callbacks raised at once.
+// Plain stand-in for the Steam service and Facepunch.Steamworks; callbacks are raised at once.
 global using SteamId = System.UInt64;
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,7 @@ using Steamworks.Data;
 
 namespace Steamworks
 {
-    public enum Result { OK = 1 }
+    public enum Result { OK }
 
     public struct Friend
     {

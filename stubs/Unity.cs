@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: a scene of GameObjects whose scripts get Unity's messages; the start runs the frames.
+// Plain stand-in for the Unity engine: GameObjects whose scripts get Unity's messages.
 global using Vector3 = System.Numerics.Vector3;
 using System;
 using System.Collections.Generic;

@@ -1,13 +1,24 @@
 // Plain stand-in for Unity's UI, TextMeshPro and Input System packages.
 namespace UnityEngine.UI
 {
-    public class Button : Component { }
+    public class Button : Component
+    {
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+        public class ButtonClickedEvent
+        {
+            private System.Action calls;
+            public void AddListener(System.Action call) => calls += call;
+            public void Invoke() => calls?.Invoke();
+        }
+    }
+
     public class RawImage : Component { }
 }
 
 namespace TMPro
 {
-    public class TMP_Text : UnityEngine.Component { public string text = ""; }
+    public class TMP_Text : UnityEngine.Component { public string text; }
 }
 
 namespace UnityEngine.InputSystem

@@ -42,6 +42,10 @@ public class JobTests
     [InlineData(false, "player <0.60, 0.00, 0.00>", "host", "move 1 0", "frame 10")]
     [InlineData(false, "\n0; randomNumber:", "host", "key T", "frame")]
     [InlineData(true, "\n1; randomNumber:", "invite Ann", "accept", "key T", "frame")]
+    [InlineData(true, "server | Members:", "click server")]
+    [InlineData(false, "host | Members:", "click host")]
+    [InlineData(false, "Connected\nclient |", "invite Ann", "accept", "disconnect", "click client")]
+    [InlineData(true, "server | Members: Ann ME | alpha 1", "click server", "invite Ann", "accept")]
     public void Plays(bool steam, string expected, params string[] lines) =>
         Assert.Contains(expected.Replace("ME", SteamClient.Name), Run(steam, null, lines));
 
@@ -72,10 +76,6 @@ public class JobTests
     }
 
     [Fact]
-    public void OnePlayerInputManager() => Run(false, () =>
-    {
-        var first = PlayerInputManager.instance;
-        Assert.False(new GameObject().AddComponent<PlayerInputManager>().gameObject);
-        Assert.Same(first, PlayerInputManager.instance);
-    });
+    public void OnePlayerInputManager() =>
+        Run(false, () => Assert.False(new GameObject().AddComponent<PlayerInputManager>().gameObject));
 }

@@ -10,5 +10,8 @@ public class NetworkManagerUI : MonoBehaviour
 
     void Awake()
     {
+        serverBtn.onClick.AddListener(() => NetworkManager.Singleton.StartServer());
+        hostBtn.onClick.AddListener(() => NetworkManager.Singleton.StartHost());
+        clientBtn.onClick.AddListener(() => NetworkManager.Singleton.StartClient());
     }
 }
