@@ -52,7 +52,7 @@ public static class Start
                 case "disconnect": GameNetworkManager.Singleton.Disconnect(); break;
                 case "click": click[word[1]].onClick.Invoke(); break;
                 case "friend":
-                    lobby.Add(friend = new Friend(++SteamClient.last, word[1]));
+                    lobby.Add(friend = new Friend { Id = ++SteamClient.last, Name = word[1] });
                     if (you.Members != null)
                         SteamMatchmaking.OnLobbyMemberJoined?.Invoke(you, friend);
                     break;
@@ -62,7 +62,7 @@ public static class Start
                         SteamMatchmaking.OnLobbyMemberDisconnected?.Invoke(you, friend);
                     break;
                 case "invite":
-                    invited = new Lobby(friend = new Friend(++SteamClient.last, word[1]), 4);
+                    invited = new Lobby(friend = new Friend { Id = ++SteamClient.last, Name = word[1] }, 4);
                     SteamMatchmaking.OnLobbyInvite?.Invoke(friend, invited);
                     break;
                 case "accept": SteamFriends.OnGameLobbyJoinRequested?.Invoke(invited, invited.Owner); break;

@@ -12,9 +12,9 @@ public enum NetworkVariableWritePermission { Server, Owner }
 
 public class NetworkManager : MonoBehaviour
 {
-    public static NetworkManager Singleton { get; private set; }
+    public static NetworkManager Singleton;
     [SerializeField] private Action<GameObject> playerPrefab;
-    private readonly List<GameObject> spawned = new List<GameObject>();
+    private readonly List<GameObject> spawned = new();
     public bool IsServer, IsClient;
     public bool IsHost => IsServer && IsClient;
     public ulong LocalClientId;
@@ -77,7 +77,7 @@ public class NetworkManager : MonoBehaviour
 
 public class NetworkBehaviour : MonoBehaviour
 {
-    public ulong OwnerClientId { get; internal set; }
+    public ulong OwnerClientId;
     public bool IsOwner => OwnerClientId == NetworkManager.Singleton.LocalClientId;
     public virtual void OnNetworkSpawn() { }
 }

@@ -13,7 +13,6 @@ namespace Steamworks
     {
         public SteamId Id;
         public string Name;
-        public Friend(SteamId id, string name) => (Id, Name) = (id, name);
     }
 
     public static class SteamClient
@@ -22,7 +21,7 @@ namespace Steamworks
         public static readonly SteamId SteamId = 76561198000000001;
         internal static SteamId last = SteamId;
         public static string Name => Environment.UserName;
-        internal static Friend Me => new Friend(SteamId, Name);
+        internal static Friend Me => new() { Id = SteamId, Name = Name };
 
         public static void Init(uint appid) => IsValid = true;
         public static void Shutdown()
@@ -34,7 +33,7 @@ namespace Steamworks
 
     public static class SteamMatchmaking
     {
-        public static readonly List<Lobby> Lobbies = new List<Lobby>();
+        public static readonly List<Lobby> Lobbies = new();
         public static Action<Result, Lobby> OnLobbyCreated;
         public static Action<Lobby> OnLobbyEntered;
         public static Action<Lobby, uint, ushort, SteamId> OnLobbyGameCreated;
@@ -80,7 +79,7 @@ namespace Steamworks.Data
 
         public Lobby(Friend owner, int maxMembers)
         {
-            (Id, Owner, MaxMembers, Members) = (++SteamClient.last, owner.Id, maxMembers, new List<Friend> { owner });
+            (Id, Owner, MaxMembers, Members) = (++SteamClient.last, owner.Id, maxMembers, new() { owner });
             SteamMatchmaking.Lobbies.Add(this);
         }
 

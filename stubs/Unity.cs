@@ -41,8 +41,8 @@ public class Object
 
 public class GameObject : Object
 {
-    internal readonly List<Component> components = new List<Component>();
-    public Transform transform = new Transform();
+    internal readonly List<Component> components = new();
+    public Transform transform = new();
 
     public GameObject() => Application.scene.Add(this);
 
@@ -63,7 +63,7 @@ public class GameObject : Object
 
 public class Component : Object
 {
-    public GameObject gameObject { get; internal set; }
+    public GameObject gameObject;
     public Transform transform => gameObject.transform;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
 }
@@ -71,6 +71,14 @@ public class Component : Object
 public class MonoBehaviour : Component { internal bool started; }
 
 public class Transform { public Vector3 position; }
+
+public class Texture2D
+{
+    internal byte[] data;
+    public Texture2D(int width, int height) { }
+    public void LoadRawTextureData(byte[] data) => this.data = data;
+    public void Apply() { }
+}
 
 public class CanvasGroup : Component
 {
@@ -80,12 +88,12 @@ public class CanvasGroup : Component
 
 public static class Application
 {
-    internal static readonly List<GameObject> scene = new List<GameObject>();
+    internal static readonly List<GameObject> scene = new();
     internal static Component[] Components => scene.SelectMany(g => g.components).ToArray();
 
     public static void Frame()
     {
-        (Input.down, Input.pressed) = (Input.pressed, new HashSet<KeyCode>());
+        (Input.down, Input.pressed) = (Input.pressed, new());
         foreach (var script in Components.OfType<MonoBehaviour>())
         {
             if (script && !script.started)
@@ -108,7 +116,7 @@ public enum KeyCode { R, T }
 
 public static class Input
 {
-    public static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = pressed;
+    public static HashSet<KeyCode> pressed = new(), down = pressed;
     public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 }
 
@@ -116,7 +124,7 @@ public static class Time { public const float deltaTime = 0.02f; }
 
 public static class Random
 {
-    private static readonly System.Random random = new System.Random(0);
+    private static readonly System.Random random = new(0);
     public static int Range(int min, int max) => random.Next(min, max);
 }
 

@@ -3,7 +3,7 @@ namespace UnityEngine.UI
 {
     public class Button : Component
     {
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick = new();
 
         public class ButtonClickedEvent
         {
@@ -13,7 +13,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : Component { }
+    public class RawImage : Component { public Texture2D texture; }
 }
 
 namespace TMPro

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Steamworks;
 using Steamworks.Data;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,7 +21,8 @@ public class JobTests
         {
             foreach (var line in lines)
                 yield return line;
-            (check ?? (() => lobby = SteamMatchmaking.Lobbies.Find(l => true)))();
+            lobby = SteamMatchmaking.Lobbies.Find(l => true);
+            check?.Invoke();
         }
         var output = new StringWriter();
         Console.SetOut(output);
@@ -29,20 +32,14 @@ public class JobTests
 
     // ME: the local Steam user's name
     [Theory]
-    [InlineData(false, "Failed to start Host!\nhost | Members: ME | alpha 0 | player <0", "host", "host")]
     [InlineData(false, "Client 1 Connected", "invite Ann", "accept")]
     [InlineData(false, "client | Members: Ann ME | alpha 0 | player <0.06", "invite Ann", "join", "move 1 0", "frame")]
     [InlineData(false, "as Steam User: ME\noff | Members: | alpha 1", "invite Ann", "leave Ann", "accept")]
-    [InlineData(false, "off | Members: ME | alpha 1 | player none", "host", "disconnect")]
-    [InlineData(true, "Lobby Hosted\nhost | Members: ME | alpha 0", "host")]
-    [InlineData(true, "client | Members: Ann ME | alpha 0 | player <0", "invite Ann", "accept")]
     [InlineData(true, "Failed to join Friends Room\noff", "invite Ann", "friend B", "friend C", "friend D", "accept")]
     [InlineData(true, "Members: ME Cy Di |", "host", "friend Bob", "friend Cy", "leave Bob", "friend Di")]
     [InlineData(true, "Warning: Relay Status: Current", "key R", "frame")]
-    [InlineData(false, "player <0.60, 0.00, 0.00>", "host", "move 1 0", "frame 10")]
-    [InlineData(false, "\n0; randomNumber:", "host", "key T", "frame")]
-    [InlineData(true, "\n1; randomNumber:", "invite Ann", "accept", "key T", "frame")]
-    [InlineData(true, "server | Members:", "click server")]
+    [InlineData(false, "player <0.60, 0.00, 0.00> | name \n0; randomNumber:", "host", "move 1 0", "frame 10", "key T", "frame")]
+    [InlineData(true, "client | Members: Ann ME | alpha 0 | player <0.00, 0.00, 0.00> | name \n1; randomNumber:", "invite Ann", "accept", "key T", "frame")]
     [InlineData(false, "host | Members:", "click host")]
     [InlineData(false, "Connected\nclient |", "invite Ann", "accept", "disconnect", "click client")]
     [InlineData(true, "server | Members: Ann ME | alpha 1", "click server", "invite Ann", "accept")]
@@ -52,27 +49,34 @@ public class JobTests
     [Fact]
     public void HostGame()
     {
-        var output = Run(false, null, "host");
-        Assert.Contains($"Server Started\n[Steam] Lobby Created!\n[Unity.Net] Started Host! \nSteam Client: {SteamClient.Name}\n in Steam Lobby: {lobby.Id}\n", output);
+        var output = Run(false, null, "host", "host");
+        Assert.Contains($"Server Started\n[Steam] Lobby Created!\n[Unity.Net] Started Host! \nSteam Client: {SteamClient.Name}\n in Steam Lobby: {lobby.Id}\nhost |", output);
+        Assert.Contains("Failed to start Host!", output);
+        Assert.Empty(lobby.Members);
         Assert.Equal(4, lobby.MaxMembers);
         Assert.Contains("Invalid Client!", Run(false, () => { SteamClient.Shutdown(); GameNetworkManager.Singleton.StartHost(); }));
     }
 
     [Fact]
-    public void DisconnectAndQuitLeaveTheLobby()
+    public void DisconnectLeavesTheLobby()
     {
-        Run(false, null, "host", "disconnect");
-        Assert.Empty(lobby.Members);
-        Run(false, null, "host");
-        Assert.Empty(lobby.Members);
+        Assert.EndsWith($"off | Members: {SteamClient.Name} | alpha 1 | player none | name \n", Run(false, () => Assert.Empty(lobby.Members), "host", "disconnect"));
     }
 
     [Fact]
     public void SteamHostLobby()
     {
-        CanvasGroup buttons = null;
-        Run(true, () => (lobby, buttons) = (SteamMatchmaking.Lobbies[0], UnityEngine.Object.FindObjectOfType<CanvasGroup>()), "host");
-        Assert.True(lobby.MaxMembers == 100 && !buttons.interactable && !buttons.blocksRaycasts);
+        Assert.Contains("Lobby Hosted\nhost", Run(true, () => Assert.False(UnityEngine.Object.FindObjectOfType<CanvasGroup>().interactable), "host"));
+        Assert.Equal(100, lobby.MaxMembers);
+    }
+
+    [Fact]
+    public void PlayerInfo()
+    {
+        Assert.EndsWith("name Bob\n", Run(false, () => Assert.All(Application.Components.OfType<RawImage>(),
+            image => Assert.Equal(BitConverter.GetBytes(SteamClient.last), image.texture.data)), "host", "friend Bob"));
+        Run(false, () => PlayerInfoDisplay.Singleton.SetSteamId(1), "host");
+        Run(false, () => Assert.Throws<InvalidOperationException>(() => PlayerInfoDisplay.Singleton.SetSteamId(1)), "invite Ann", "accept");
     }
 
     [Fact]

@@ -36,6 +36,12 @@ public class PlayerInfoDisplay : NetworkBehaviour
     private async void OnStartClient(Lobby lobby, Friend friend)
     {
         Steamworks.Data.Image? avatar = await SteamFriends.GetLargeAvatarAsync(friend.Id);
+        avatarImageLoaded = avatar.Value;
+        var texture = new Texture2D((int)avatarImageLoaded.Width, (int)avatarImageLoaded.Height);
+        texture.LoadRawTextureData(avatarImageLoaded.Data);
+        texture.Apply();
+        profileImage.ForEach(image => image.texture = texture);
+        displayNameText.text = friend.Name;
     }
 
 
