@@ -105,7 +105,8 @@ public class NetworkVariable<T> : NetworkVariableBase
                 throw new InvalidOperationException("Client is not allowed to write to this NetworkVariable");
             var previous = this.value;
             this.value = value;
-            OnValueChanged?.Invoke(previous, value);
+            if (!Equals(previous, value))
+                OnValueChanged?.Invoke(previous, value);
         }
     }
 }
