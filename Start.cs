@@ -65,7 +65,7 @@ public static class Start
                     invited = new Lobby(friend = new Friend { Id = ++SteamClient.last, Name = word[1] }, 4);
                     SteamMatchmaking.OnLobbyInvite?.Invoke(friend, invited);
                     break;
-                case "accept": SteamFriends.OnGameLobbyJoinRequested?.Invoke(invited, invited.Owner); break;
+                case "accept": SteamFriends.OnGameLobbyJoinRequested?.Invoke(invited, invited.Owner.Id); break;
                 case "join": invited.Join(); break;
                 case "key": Input.pressed.Add(System.Enum.Parse<KeyCode>(word[1])); break;
                 case "move":

@@ -12,5 +12,5 @@ public class FacepunchTransport : MonoBehaviour
     private void OnDestroy() => SteamClient.Shutdown();
 
     internal bool Connects() => SteamMatchmaking.Lobbies.Exists(lobby =>
-        (lobby.Id == targetSteamId || lobby.Owner == targetSteamId) && lobby.Members.Exists(m => m.Id == lobby.Owner));
+        lobby.Owner.Id == targetSteamId && lobby.Members.Contains(lobby.Owner));
 }

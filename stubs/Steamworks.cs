@@ -73,13 +73,14 @@ namespace Steamworks.Data
 
     public struct Lobby
     {
-        public SteamId Id, Owner;
+        public SteamId Id;
+        public Friend Owner;
         public int MaxMembers;
         public List<Friend> Members;
 
         public Lobby(Friend owner, int maxMembers)
         {
-            (Id, Owner, MaxMembers, Members) = (++SteamClient.last, owner.Id, maxMembers, new() { owner });
+            (Id, Owner, MaxMembers, Members) = (++SteamClient.last, owner, maxMembers, new() { owner });
             SteamMatchmaking.Lobbies.Add(this);
         }
 

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: GameObjects whose scripts get Unity's messages.
+// Plain stand-in for the Unity engine: scripts get its messages.
 global using Vector3 = System.Numerics.Vector3;
 using System;
 using System.Collections.Generic;

@@ -33,7 +33,7 @@ public class JobTests
     // ME: the local Steam user's name
     [Theory]
     [InlineData(false, "Client 1 Connected", "invite Ann", "accept")]
-    [InlineData(false, "client | Members: Ann ME | alpha 0 | player <0.06", "invite Ann", "join", "move 1 0", "frame")]
+    [InlineData(false, "client | Members: Ann ME | alpha 0 | player <0.06", "host", "disconnect", "invite Ann", "join", "move 1 0", "frame")]
     [InlineData(false, "as Steam User: ME\noff | Members: | alpha 1", "invite Ann", "leave Ann", "accept")]
     [InlineData(true, "Failed to join Friends Room\noff", "invite Ann", "friend B", "friend C", "friend D", "accept")]
     [InlineData(true, "Members: ME Cy Di |", "host", "friend Bob", "friend Cy", "leave Bob", "friend Di")]

@@ -144,6 +144,7 @@ public class GameNetworkManager : MonoBehaviour
 
     private void OnLobbyEntered(Lobby lobby)
     {
+        membersList.text = "Members:";
         foreach (var member in lobby.Members)
         {
             membersList.text += "\n" + member.Name;
@@ -154,7 +155,7 @@ public class GameNetworkManager : MonoBehaviour
 
 
         CurrentLobby = lobby;
-        StartClient(lobby.Id);
+        StartClient(lobby.Owner.Id);
     }
 
     private void OnGameLobbyJoinRequested(Lobby lobby, SteamId id)

@@ -94,7 +94,7 @@ public class SteamManager : MonoBehaviour
         if (NetworkManager.Singleton.IsHost)
             return;
 
-        NetworkManager.Singleton.gameObject.GetComponent<FacepunchTransport>().targetSteamId = lobby.Id;
+        NetworkManager.Singleton.gameObject.GetComponent<FacepunchTransport>().targetSteamId = lobby.Owner.Id;
 
         if (!NetworkManager.Singleton.StartClient())
         {
