@@ -40,7 +40,6 @@ public class PlayerNetwork : NetworkBehaviour
 
     public void OnMove(InputAction.CallbackContext callback)
     {
-        Vector2 value = callback.ReadValue<Vector2>();
-        _moveDir = value;
+        _moveDir = callback.ReadValue<Vector2>();
     }
 }
