@@ -25,7 +25,7 @@ public class PlayerInfoDisplay : NetworkBehaviour
 
     private void Start()
     {
-        SteamMatchmaking.OnLobbyMemberJoined += OnStartClient;
+        SteamMatchmaking.OnLobbyMemberJoined += OnLobbyMemberJoined;
     }
 
     public void SetSteamId(ulong newSteamId)
@@ -33,7 +33,7 @@ public class PlayerInfoDisplay : NetworkBehaviour
         steamId.Value = newSteamId;
     }
 
-    private async void OnStartClient(Lobby lobby, Friend friend)
+    private async void OnLobbyMemberJoined(Lobby lobby, Friend friend)
     {
         Steamworks.Data.Image? avatar = await SteamFriends.GetLargeAvatarAsync(friend.Id);
         avatarImageLoaded = avatar.Value;
