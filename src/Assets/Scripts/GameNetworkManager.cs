@@ -82,13 +82,13 @@ public class GameNetworkManager : MonoBehaviour
     }
 
 
-    public void StartClient(SteamId lobbyId)
+    public void StartClient(SteamId steamId)
     {
         buttonCanvas.alpha = 0;
         NetworkManager.Singleton.OnClientConnectedCallback += OnClientConnected;
         NetworkManager.Singleton.OnClientDisconnectCallback += OnClientDisconnected;
 
-        transport.targetSteamId = lobbyId;
+        transport.targetSteamId = steamId;
         if (!NetworkManager.Singleton.StartClient())
         {
             Debug.LogError($"[Unity.Net] Failed to start Client",this);
@@ -96,7 +96,7 @@ public class GameNetworkManager : MonoBehaviour
         }
         else
         {
-            Debug.Log($"Join Steam Lobby: {lobbyId}\n" +
+            Debug.Log($"Join Steam Lobby: {steamId}\n" +
                       $" as Steam User: {SteamClient.Name}", this);
         }
     }
@@ -132,7 +132,7 @@ public class GameNetworkManager : MonoBehaviour
         NetworkManager.Singleton.OnClientDisconnectCallback -= OnClientDisconnected;
     }
 
-    private void OnLobbyGameCreated(Lobby lobby, uint i, ushort s, SteamId steamId)
+    private void OnLobbyGameCreated(Lobby lobby, uint ip, ushort port, SteamId steamId)
     {
 
     }
