@@ -1,4 +1,4 @@
-// The start: builds the scene and plays the commands of shared/JOBS.md, a status line after each.
+// The start: builds the scene and plays the README's commands, a status line after each.
 using System.Collections.Generic;
 using System.Linq;
 using Netcode.Transports.Facepunch;
